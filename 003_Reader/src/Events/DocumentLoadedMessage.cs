@@ -1,0 +1,10 @@
+using System.Windows.Forms;
+using Weldelix.EventAggregator;
+
+namespace Reader.Events
+{
+    public class DocumentLoadedMessage : IMessage
+    {
+        public bool IsLoaded { get; set; }
+    }
+}

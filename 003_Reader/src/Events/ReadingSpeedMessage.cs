@@ -1,0 +1,10 @@
+using System.Windows.Forms;
+using Weldelix.EventAggregator;
+
+namespace Reader.Events
+{
+    public class ReadingSpeedMessage : IMessage
+    {
+        public int Speed { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+using Weldelix.EventAggregator;
+
+namespace Reader.Events
+{
+    public class SetBusyMessage : IMessage
+    {
+        public bool IsBusy { get; set; }
+        public bool IsFontSizing { get; set; }
+    }
+}
