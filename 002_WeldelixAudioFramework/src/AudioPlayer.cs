@@ -7,7 +7,7 @@ using Weldelix.AudioFramework.Playback;
 using Weldelix.AudioFramework.Playback.Null;
 using Weldelix.AudioFramework.Properties;
 using Weldelix.AudioFramework.Sound;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Weldelix.AudioFramework {
     /// <summary>
@@ -169,6 +169,7 @@ namespace Weldelix.AudioFramework {
         public override void Mute(bool state)
         {
             MixerPlaybackAgent.Mute (state);
+            IsMuted = state;
         }
 
         public override void Post(IAudioPlayback playback)

@@ -163,7 +163,7 @@ namespace Weldelix.AudioFramework.Playback
 		{
 			// Goes through GetChannel, so an out-of-range number throws AudioFrameworkException
 			// instead of IndexOutOfRangeException.
-			return GetChannel(channelNumber);
+			return (IAudioPlaybackAgent)GetChannel(channelNumber);
 		}
 		
 		/// <summary>
@@ -229,7 +229,7 @@ namespace Weldelix.AudioFramework.Playback
 			var volumeEnvelope = playback.Envelopes["Volume"];
 
 			// By default, we want to use the default volume from the overall settings.
-			var envelopePercent = Player.Settings.DefaultVolume;
+			double envelopePercent = Player.Settings.DefaultVolume;
 
 			// Do we have an envelope and is it active?
 			if ((volumeEnvelope != null) && (volumeEnvelope.Enabled))
@@ -252,7 +252,7 @@ namespace Weldelix.AudioFramework.Playback
 			var balanceEnvelope = playback.Envelopes["Panning"];
 
 			// By default, we want to use the default balance from the overall settings.
-			var envelopePercent = Player.Settings.DefaultBalance;
+			double envelopePercent = Player.Settings.DefaultBalance;
 
 			// Do we have an envelope and is it active?
 			if ((balanceEnvelope != null) && (balanceEnvelope.Enabled))

@@ -99,8 +99,9 @@ namespace Weldelix.AudioFramework.Playback.Bass
 
 		public override void Mute(bool state)
 		{
+			var volume = this.IsMuted ? this.PlaybackVolume : this.GetVolume();
 			this.IsMuted = state;
-			this.SetVolume(this.Player.Settings.MinVolume);
+			this.SetVolume(volume);
 		}
 
 		public override double Balance
@@ -283,6 +284,7 @@ namespace Weldelix.AudioFramework.Playback.Bass
 			}
 
 			Bass.BASS_ChannelSetAttribute(Handle, BASSAttribute.BASS_ATTRIB_VOL, (float)result);
+			PlaybackVolume = volume;
 		}
 
         #endregion

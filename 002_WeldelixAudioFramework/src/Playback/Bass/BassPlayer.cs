@@ -1,6 +1,6 @@
 using Weldelix.AudioFramework.Configuration;
 using Weldelix.AudioFramework.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using Un4seen.Bass;
 
