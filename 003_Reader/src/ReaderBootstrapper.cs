@@ -2,7 +2,8 @@ using Weldelix.EventAggregator;
 using Reader.Browser;
 using Reader.Models;
 using Reader.ViewModels;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using Reader.Helpers;
 
 namespace Reader

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using Weldelix.Crypto;
 using Weldelix.EventAggregator;
-using Microsoft.Practices.Unity;
+using Unity;
 using Newtonsoft.Json;
 using Reader.Events;
 using Reader.Helpers;

@@ -1,0 +1,8 @@
+namespace Reader
+{
+    public interface IBootstrapper
+    {
+        void Configure();
+        T Resolve<T>();
+    }
+}
