@@ -26,7 +26,7 @@ namespace Reader
             Browser.RegisterObject("bridge", bridge);
             Controls.Add(Browser);
 
-            Shown += (s, e) => splashScreen.Show(this);
+            Load += (s, e) => splashScreen.Show(this);
             viewModel.DocumentLoaded += (s, e) => this.SafeInvoke(splashScreen.Close);
             viewModel.BusyChanged += (s, e) =>
             {

@@ -300,7 +300,7 @@ namespace Un4seen.Bass
                 if (mixer.State == BASSActive.BASS_ACTIVE_PLAYING)
                     return true;
                 mixer.State = BASSActive.BASS_ACTIVE_PLAYING;
-                Log("{0} playing {1}", mixer.Name, string.Join(", ", mixer.Sources.Where(s => s.State == BASSActive.BASS_ACTIVE_PLAYING).Select(s => s.Name)));
+                Log("{0} playing", mixer.Name);
                 var period = Config[BASSConfig.BASS_CONFIG_UPDATEPERIOD];
                 if (mixer.Clock == null)
                     mixer.Clock = new Timer(_ => Tick(mixer, period), null, period, period);

@@ -125,7 +125,7 @@ namespace Reader.Browser
 
         public void SendFeedback()
         {
-            Process.Start("mailto:support@feedback.example?subject=Weldelix+Feedback");
+            FileSystem.LaunchUrl("mailto:support@feedback.example?subject=Weldelix+Feedback");
         }
 
         public void LaunchUrl(string url)

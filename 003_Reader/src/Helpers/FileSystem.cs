@@ -47,9 +47,15 @@ namespace Reader.Helpers
             File.Delete(GetTicketFilename(path));
         }
 
+        /// <summary>
+        /// Hands an address to the system's handler: the shell on Windows, xdg-open elsewhere.
+        /// </summary>
         public static void LaunchUrl(string url)
         {
-            Process.Start(url);
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                Process.Start("xdg-open", "\"" + url + "\"");
+            else
+                Process.Start(url);
         }
 
         public static string GetTicketFilename(string path)
