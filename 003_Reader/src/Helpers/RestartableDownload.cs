@@ -144,6 +144,7 @@ namespace Reader.Helpers
                         if (writeStream.Length > 0 && response.LastModified <= lastTimestamp)
                         {
                             writeStream.Close();
+                            response.Close();
                             File.Delete(destFile);
                             return;
                         }
@@ -152,6 +153,7 @@ namespace Reader.Helpers
                     Copy(procobj, readStream, writeStream, length, destFile);
                     writeStream.Flush();
                     writeStream.Close();
+                    response.Close();
 
                     // Matched by file name only. Encryption runs on the temp file before the move,
                     // so the final name only ever holds the encrypted catalogue.
