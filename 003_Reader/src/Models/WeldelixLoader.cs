@@ -22,7 +22,8 @@ namespace Reader.Models
         {
             if (_book != null)
                 _book.Dispose();
-            _book = ZipFile.OpenRead(path);
+            // Read whole, so that the library's file stays free to be replaced or deleted.
+            _book = new ZipArchive(new MemoryStream(File.ReadAllBytes(path)));
             BookFileName = Path.GetFileName(path);
             _opfFilename = (string)XDocument.Parse(Container).Descendants().First(e => e.Name.LocalName == "rootfile").Attribute("full-path");
         }
