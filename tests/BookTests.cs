@@ -36,6 +36,7 @@ namespace Weldelix.Tests
             Assert.Contains("<h1>Chapter Two</h1>", Bridge.GetSpineFile("chapter2", "chapter2.xhtml"));
             Assert.Equal("My_Book", Bridge.GetEPubFilename("My Book.zip"));
 
+            File.Delete(Path.Combine(FileSystem.LibraryFolder, "plain.zip"));
             using (var source = ZipFile.OpenRead(Path.Combine(Store, "sample.zip")))
             using (var plain = ZipFile.Open(Path.Combine(FileSystem.LibraryFolder, "plain.zip"), ZipArchiveMode.Create))
             {
