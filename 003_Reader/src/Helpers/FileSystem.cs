@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace Reader.Helpers
@@ -37,7 +38,14 @@ namespace Reader.Helpers
             var ticket = GetTicketFilename(path);
             if (!File.Exists(path) || !File.Exists(ticket))
                 return false;
-            return (long)XElement.Load(ticket).Element("filesize") == new FileInfo(path).Length;
+            try
+            {
+                return (long)XElement.Load(ticket).Element("filesize") == new FileInfo(path).Length;
+            }
+            catch (XmlException)
+            {
+                return false; // the ticket is still being written
+            }
         }
 
         public static void DeleteBook(string zipFilename)
