@@ -97,8 +97,9 @@ namespace EmbeddedBrowser
         protected override void OnHandleCreated(EventArgs e)
         {
             base.OnHandleCreated(e);
+            // The page's calls begin once the window has loaded, as a page's would.
             if (Input != null)
-                new Thread(Listen) { IsBackground = true }.Start(Input);
+                BeginInvoke((Action)(() => new Thread(Listen) { IsBackground = true }.Start(Input)));
         }
 
         private void Listen(object input)
