@@ -9,6 +9,7 @@ using Weldelix.AudioFramework.Configuration;
 using Weldelix.AudioFramework.Envelope;
 using Weldelix.AudioFramework.Interfaces;
 using Weldelix.AudioFramework.Playback;
+using Weldelix.AudioFramework.Region;
 using Xunit;
 
 namespace Weldelix.Tests
@@ -95,13 +96,14 @@ namespace Weldelix.Tests
             Assert.Equal(PlaybackMode.Paused, _player.Mode);
             Assert.Contains("tone.wav) paused", _log.ToString());
             _player.Play();
+            _player.Play();
             Assert.Equal(PlaybackMode.Playing, _player.Mode);
             Assert.Equal(mixer, _player.Mixer.Handle);
             _player.Stop();
             Assert.Equal(PlaybackMode.Stopped, _player.Mode);
             Assert.Contains("tone.wav) stopped", _log.ToString());
             Assert.False(_player.Mixer.GetChannel(0).ChannelStream.IsValid);
-            Assert.Equal(new[] { PlaybackMode.Playing, PlaybackMode.Paused, PlaybackMode.Playing, PlaybackMode.Stopped }, modes.ToArray());
+            Assert.Equal(new[] { PlaybackMode.Playing, PlaybackMode.Paused, PlaybackMode.Playing, PlaybackMode.Playing, PlaybackMode.Stopped }, modes.ToArray());
         }
 
         [Fact]
@@ -179,8 +181,21 @@ namespace Weldelix.Tests
             Assert.Equal(-0.6, channel.Balance, 3);
             _player.SoundTypeManager.SetSoundTypeVolume("Music", 0.5);
             Assert.Equal(0.5, post(Playback(file, 0, 100), 50).Volume, 3);
+            Assert.Equal(0.5, post(Playback(Wav("other.wav", 0.5), 0, 100), 50).Volume, 3);
             _player.SoundTypeManager.MuteSoundType("Music", true);
             Assert.Equal(0, post(Playback(file, 0, 100), 50).Volume);
+        }
+
+        [Fact]
+        public void RangesCompareByValueAndWithNull()
+        {
+            Range none = null;
+            RangeF noneF = null;
+
+            Assert.True(none == null);
+            Assert.True(new Range(1, 2) != none);
+            Assert.False(noneF == new RangeF(1));
+            Assert.True(new Range(1, 2) == new Range(1, 2));
         }
 
         [Fact]

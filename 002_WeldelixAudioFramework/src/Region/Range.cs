@@ -140,8 +140,8 @@ namespace Weldelix.AudioFramework.Region
 		/// <returns></returns>
 		public static bool operator ==(Range lvalue, Range rvalue)
 		{
-			// A null left side throws, as in the base operator.
-			return lvalue.Equals(rvalue);
+			// Two nulls are equal; a null and a range are not.
+			return ReferenceEquals(lvalue, null) ? ReferenceEquals(rvalue, null) : lvalue.Equals(rvalue);
 		}
 
 		/// <summary>
@@ -152,7 +152,7 @@ namespace Weldelix.AudioFramework.Region
 		/// <returns></returns>
 		public static bool operator !=(Range lvalue, Range rvalue)
 		{
-			// Defined through == and so has the same null behaviour.
+			// Defined through ==, so null is handled the same way.
 			return !(lvalue == rvalue);
 		}
 

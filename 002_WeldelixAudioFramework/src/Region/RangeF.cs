@@ -145,8 +145,8 @@ namespace Weldelix.AudioFramework.Region
 		/// </summary>
 		public bool IsOverlappedBy(Range range)
 		{
-			// Easy case is when this range's end exceeds the supplied ranges start value.
-			return (Start < range.End && range.Start < End);
+			// Both ends are inclusive, so ranges that share only an end value overlap.
+			return (Start <= range.End && range.Start <= End);
 		}
 
 		/// <summary>
@@ -206,8 +206,8 @@ namespace Weldelix.AudioFramework.Region
 		/// <returns></returns>
 		public static bool operator ==(RangeF lvalue, RangeF rvalue)
 		{
-			// Throws NullReferenceException when the left side is null.
-			return lvalue.Equals(rvalue);
+			// Two nulls are equal; a null and a range are not.
+			return ReferenceEquals(lvalue, null) ? ReferenceEquals(rvalue, null) : lvalue.Equals(rvalue);
 		}
 
 		/// <summary>
@@ -218,7 +218,7 @@ namespace Weldelix.AudioFramework.Region
 		/// <returns></returns>
 		public static bool operator !=(RangeF lvalue, RangeF rvalue)
 		{
-			// Defined through == and so has the same null behaviour.
+			// Defined through ==, so null is handled the same way.
 			return !(lvalue == rvalue);
 		}
 

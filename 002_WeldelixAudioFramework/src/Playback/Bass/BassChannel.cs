@@ -61,8 +61,9 @@ namespace Weldelix.AudioFramework.Playback.Bass
 				// Only playbacks that were actually dequeued are logged; an empty queue leaves the
 				// stream alone.
 				System.Diagnostics.Debug.WriteLine("Stopped playing: " + playback.FileName);
-				// First, set the volume to fade the playback.
-				SetVolume(Player.Settings.MinVolume);
+				// First, set the stream's volume to fade the playback; the channel keeps its volume
+				// for the playback posted next.
+				Un4seen.Bass.Bass.BASS_ChannelSetAttribute(ChannelStream.Handle, BASSAttribute.BASS_ATTRIB_VOL, (float)Player.Settings.MinVolume);
 				// Close and destroy the stream related to the current playback.
 				ChannelStream.Close();
 				// Reset the stream to null.

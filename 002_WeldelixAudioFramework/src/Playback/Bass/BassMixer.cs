@@ -37,9 +37,9 @@ namespace Weldelix.AudioFramework.Playback.Bass
 
         public override void Play()
 		{
-			// Resuming from pause keeps the existing mixer stream. Any other state builds a new
-			// one.
-			if (Mode != PlaybackMode.Paused)
+			// Resuming from pause, or playing again, keeps the existing mixer stream. Only when no
+			// mixer stream is open is a new one built.
+			if (!IsValid)
 				Open();
 
             if (Mode == PlaybackMode.Paused && AutoFade)
