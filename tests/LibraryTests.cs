@@ -1,7 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Threading;
+using Weldelix.Crypto;
 using Weldelix.EventAggregator;
 using Reader.Events;
 using Reader.Helpers;
@@ -99,6 +103,62 @@ namespace Weldelix.Tests
             WaitFor(() => Bridge.GetLibraryBookDownloaded("sample.zip"));
             Assert.True(Progress.First() >= partial * 100 / whole);
             Assert.Equal(File.ReadAllBytes(Path.Combine(Store, "sample.zip")), File.ReadAllBytes(_book));
+        }
+
+        /// <summary>
+        /// A store that ignores Range requests and sends every file whole, but under /drop/ closes
+        /// the connection halfway through a ranged request.
+        /// </summary>
+        private static void ServeFaultyStore(HttpListener listener)
+        {
+            while (listener.IsListening)
+            {
+                try
+                {
+                    var context = listener.GetContext();
+                    var bytes = File.ReadAllBytes(Path.Combine(Store, Path.GetFileName(context.Request.Url.AbsolutePath)));
+                    var drop = context.Request.Headers["Range"] != null && context.Request.Url.AbsolutePath.StartsWith("/drop/");
+                    context.Response.ContentLength64 = bytes.Length;
+                    context.Response.OutputStream.Write(bytes, 0, drop ? bytes.Length / 2 : bytes.Length);
+                    if (drop) context.Response.Abort(); else context.Response.Close();
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+
+        [Fact]
+        public void WholeFileIsWrittenOverAPartOneAndACutOffDownloadReplacesNothing()
+        {
+            var catalogue = Path.Combine(FileSystem.LibraryFolder, DownloadManager.CatalogFile);
+            var store = new HttpListener();
+            store.Prefixes.Add("http://localhost:8472/");
+            store.Start();
+            new Thread(() => ServeFaultyStore(store)) { IsBackground = true }.Start();
+            try
+            {
+                var whole = File.ReadAllBytes(Path.Combine(Store, "sample.zip"));
+                File.WriteAllBytes(_book, whole.Take(1000).ToArray());
+                new RestartableDownload(1, new Uri("http://localhost:8472/sample.zip"), _book);
+                WaitFor(() => Bridge.GetLibraryBookDownloaded("sample.zip"));
+                Assert.Equal(whole, File.ReadAllBytes(_book));
+
+                File.WriteAllText(catalogue, CryptoHelper.Encrypt("<catalog />"));
+                File.Delete(catalogue + ".download");
+                new RestartableDownload(-1, new Uri("http://localhost:8472/drop/catalog.xml"), catalogue, false, true);
+                WaitFor(() =>
+                {
+                    using (File.Open(catalogue + ".download", FileMode.Open, FileAccess.ReadWrite, FileShare.None)) return true;
+                });
+                Assert.Equal("<catalog />", Bridge.GetLibraryXml());
+            }
+            finally
+            {
+                store.Close();
+                File.Delete(catalogue + ".download");
+                File.Delete(catalogue);
+            }
         }
 
         [Fact]

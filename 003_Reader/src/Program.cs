@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Microsoft.Win32;
 using Reader.Helpers;
 
 namespace Reader
@@ -12,9 +11,6 @@ namespace Reader
         [STAThread]
         public static void Main()
         {
-            // The settings key that WindowsNative reads; the installer makes it on Windows.
-            Registry.CurrentUser.CreateSubKey(@"Software\Weldelix\Reader").Close();
-
             Bootstrapper = new ReaderBootstrapper();
             Bootstrapper.Configure();
 

@@ -90,6 +90,8 @@ namespace Reader.Helpers
 
         private void Download(object startParams)
         {
+            FileStream writeStream = null;
+            HttpWebResponse response = null;
             try
             {
                 var procobj = startParams as ThreadObject;
@@ -109,15 +111,16 @@ namespace Reader.Helpers
                 // compared with the installed copy. When there is no copy, it is the smallest
                 // DateTime.
                 var lastTimestamp = File.Exists(procobj.DestFile) ? File.GetLastWriteTimeUtc(procobj.DestFile) : new DateTime();
-                // Append mode keeps the bytes already on disk, and fileLength is where the resumed
+                // Writing starts after the bytes already on disk, and fileLength is where the resumed
                 // range starts. With 3000 of 10000 bytes present, the request asks for bytes 3000
                 // to 10000.
-                var writeStream = new FileStream(destFile, FileMode.Append, FileAccess.Write);
+                writeStream = new FileStream(destFile, FileMode.OpenOrCreate, FileAccess.Write);
+                writeStream.Seek(0, SeekOrigin.End);
                 var fileLength = writeStream.Length;
                 var length = GetContentLength(procobj.Uri);
-                // GetContentLength returns 0 on any request failure, so zero is treated as a
-                // failed download.
-                if (length == 0)
+                // GetContentLength returns 0 on any request failure and -1 when the server sends no
+                // length, so both are treated as a failed download.
+                if (length <= 0)
                 {
                     writeStream.Close();
                     // If download fails, display download message.  Audio files are
@@ -133,8 +136,9 @@ namespace Reader.Helpers
                 {
                     var request = (HttpWebRequest)WebRequest.Create(procobj.Uri);
                     request.AddRange((int)fileLength, (int)length);
-                    var response = (HttpWebResponse)request.GetResponse();
+                    response = (HttpWebResponse)request.GetResponse();
 
+                    // A server that ignores the range sends the whole file, written from the start.
                     if (response.ContentLength == length)
                         writeStream.Seek(0, SeekOrigin.Begin);
 
@@ -197,6 +201,12 @@ namespace Reader.Helpers
             {
                 Console.WriteLine(x.ToString());
             }
+            finally
+            {
+                // However the download ends, the file and the response are released.
+                if (writeStream != null) writeStream.Close();
+                if (response != null) response.Close();
+            }
         }
 
         /// <summary>
@@ -236,18 +246,22 @@ namespace Reader.Helpers
                 }
                 catch (Exception)
                 {
-                    // A read failure returns the same way the end of the stream does.
-                    return;
+                    // A read failure fails the download, so the file is neither moved nor ticketed.
+                    throw;
                 }
 
                 if (CancelRequested)
                     return;
 
                 // Uses the total file length, resumed bytes included. With 5000 of 20000 bytes
-                // written this gives 25. length is never zero here because Download returns early
-                // on zero.
+                // written this gives 25. length is always positive here because Download returns
+                // early otherwise.
                 eventAggregator.Publish(new DownloadProgressMessage { ID = obj.ID, IsSample = obj.IsSample, Filename = obj.DestFile, TempFilename = targetFilename, Percentage = Convert.ToInt32((writeStream.Length * 100) / length)});
             }
+
+            // A connection that closes before the whole length has failed the same way.
+            if (!CancelRequested && writeStream.Length < length)
+                throw new IOException("The connection closed before the whole file came: " + obj.Uri);
         }
     }
 }

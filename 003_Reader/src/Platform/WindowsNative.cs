@@ -26,7 +26,7 @@ namespace Reader.Platform
         {
             get
             {
-                var first = (int)Registry.GetValue(@"HKEY_CURRENT_USER\Software\Weldelix\Reader", "FirstRun", 0) == 1;
+                var first = (int)(Registry.GetValue(@"HKEY_CURRENT_USER\Software\Weldelix\Reader", "FirstRun", 0) ?? 0) == 1;
                 if (first) Registry.SetValue(@"HKEY_CURRENT_USER\Software\Weldelix\Reader", "FirstRun", 0);
                 return first;
             }
@@ -34,19 +34,19 @@ namespace Reader.Platform
 
         public static bool ShowBookstore
         {
-            get { return (int)Registry.GetValue(@"HKEY_CURRENT_USER\Software\Weldelix\Reader", "ShowBookstore", 1) == 1; }
+            get { return (int)(Registry.GetValue(@"HKEY_CURRENT_USER\Software\Weldelix\Reader", "ShowBookstore", 1) ?? 1) == 1; }
         }
 
         public static string StoredCatalogVersion
         {
-            get { return (string)Registry.GetValue(@"HKEY_CURRENT_USER\Software\Weldelix\Reader", "CatalogVersion", "1.0.0"); }
+            get { return (string)(Registry.GetValue(@"HKEY_CURRENT_USER\Software\Weldelix\Reader", "CatalogVersion", "1.0.0") ?? "1.0.0"); }
             set { Registry.SetValue(@"HKEY_CURRENT_USER\Software\Weldelix\Reader", "CatalogVersion", value); }
         }
 
         public static string GetDownloadedBookVersion(string zipFilename)
         {
             var bookExists = FileSystem.LibraryBookExists(zipFilename);
-            var version = (string)Registry.GetValue(@"HKEY_CURRENT_USER\Software\Weldelix\Reader", zipFilename, "0");
+            var version = (string)(Registry.GetValue(@"HKEY_CURRENT_USER\Software\Weldelix\Reader", zipFilename, "0") ?? "0");
 
             if (!bookExists)
                 return "0";
