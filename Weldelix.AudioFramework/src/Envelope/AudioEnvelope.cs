@@ -7,7 +7,7 @@ namespace Weldelix.AudioFramework.Envelope
 {
     public abstract class AudioEnvelope : IAudioEnvelope
     {
-        private readonly System.Collections.Generic.List<System.Drawing.PointF> _controlPoints = new System.Collections.Generic.List<System.Drawing.PointF>();
+        private readonly List<PointF> _controlPoints = new List<PointF>();
         private bool _enabled = true;
         public bool Enabled {
             get {
@@ -37,7 +37,7 @@ namespace Weldelix.AudioFramework.Envelope
             _controlPoints.Add (new PointF (numPoints, 0));
         }
 
-        protected AudioEnvelope (System.Collections.Generic.IEnumerable<System.Drawing.PointF> points)
+        protected AudioEnvelope (IEnumerable<PointF> points)
         {
             // Points are kept in the given order and never sorted, so the lookup below expects
             // ascending X.
@@ -50,14 +50,14 @@ namespace Weldelix.AudioFramework.Envelope
         /// </summary>
         protected AudioEnvelope (IAudioEnvelope e)
         {
-            _controlPoints = new System.Collections.Generic.List<System.Drawing.PointF> (e.Points);
+            _controlPoints = new List<PointF> (e.Points);
             Enabled = e.Enabled;
         }
 
         /// <summary>
         /// Returns a copy; changing the array does not change the envelope.
         /// </summary>
-        public System.Drawing.PointF[] Points {
+        public PointF[] Points {
             get {
                 return _controlPoints.ToArray ();
             }
@@ -75,7 +75,7 @@ namespace Weldelix.AudioFramework.Envelope
         /// Type name is matched without regard to case; anything other than volume or panning
         /// throws NotSupportedException.
         /// </summary>
-        public static AudioEnvelope Create (string typeName, bool enabled, System.Collections.Generic.IEnumerable<System.Drawing.PointF> points)
+        public static AudioEnvelope Create (string typeName, bool enabled, IEnumerable<PointF> points)
         {
             switch (typeName.ToUpperInvariant ()) {
             case "VOLUME":
@@ -105,8 +105,7 @@ namespace Weldelix.AudioFramework.Envelope
                     var secondPoint = points [i];
                     if (firstPoint.X <= x && x <= secondPoint.X) {
 
-                        var y = GetPointOnLine (x, firstPoint, secondPoint);
-                        return y;
+                        return GetPointOnLine (x, firstPoint, secondPoint);
 
                     } else {
                         firstPoint = secondPoint;
@@ -132,9 +131,8 @@ namespace Weldelix.AudioFramework.Envelope
 
             var deltaY = b.Y - a.Y;
             var m = deltaY / deltaX;
-            var @c = a.Y - (m * a.X);
-            var y = (m * x) + @c;
-            return y;
+            var c = a.Y - (m * a.X);
+            return (m * x) + c;
         }
 
         #endregion

@@ -204,9 +204,9 @@ namespace Weldelix.AudioFramework.Playback
 			var playbackVolume = playback.Volume / 100d;
 
 			// Fade in volume percentage to ensure 1 by default.
-			var fadeInPercent = (double)1;
+			var fadeInPercent = 1d;
 			// Fade out volume percentage to ensure 1 by default.
-			var fadeOutPercent = (double)1;
+			var fadeOutPercent = 1d;
 
 			// Check for common case of not fading and just return the playback volume.
 			if ((Position >= playback.Start) && (Position <= playback.End + 1))

@@ -117,7 +117,7 @@ namespace Weldelix.AudioFramework.Region
 			// Same reference gives true without comparing values.
 			if (ReferenceEquals(this, obj)) return true;
 			// A non-Range object becomes null through as, and Equals then returns false.
-			return Equals(obj as Weldelix.AudioFramework.Region.Range);
+			return Equals(obj as Range);
 		}
 
 		/// <summary>
@@ -179,7 +179,7 @@ namespace Weldelix.AudioFramework.Region
 		{
 			// Reverses the packing above. The constructor throws ArgumentException if the unpacked
 			// End is below Start.
-			return (new Region.Range((int)(range >> 32), (int)(range & 0xFFFFFFFF)));
+			return new Range((int)(range >> 32), (int)(range & 0xFFFFFFFF));
 		}
 
 		#endregion
