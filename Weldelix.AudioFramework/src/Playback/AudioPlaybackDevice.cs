@@ -55,23 +55,23 @@ namespace Weldelix.AudioFramework.Playback
         /// </summary>
         private event PlaybackDeviceEventHandler InstanceStartup {
             add {
-                PlaybackDeviceEventHandler initialValue = _startup;
-                PlaybackDeviceEventHandler value2;
+                PlaybackDeviceEventHandler currentHandler = _startup;
+                PlaybackDeviceEventHandler previousHandler;
                 do {
-                    value2 = initialValue;
-                    var value3 = (PlaybackDeviceEventHandler)Delegate.Combine (value2, value);
-                    initialValue = Interlocked.CompareExchange (ref _startup, value3, value2);
-                } while (initialValue != value2);
+                    previousHandler = currentHandler;
+                    var combinedHandler = (PlaybackDeviceEventHandler)Delegate.Combine (previousHandler, value);
+                    currentHandler = Interlocked.CompareExchange (ref _startup, combinedHandler, previousHandler);
+                } while (currentHandler != previousHandler);
             }
             // Same retry loop as add, using Delegate.Remove.
             remove {
-                PlaybackDeviceEventHandler initialValue = _startup;
-                PlaybackDeviceEventHandler value2;
+                PlaybackDeviceEventHandler currentHandler = _startup;
+                PlaybackDeviceEventHandler previousHandler;
                 do {
-                    value2 = initialValue;
-                    var value3 = (PlaybackDeviceEventHandler)Delegate.Remove (value2, value);
-                    initialValue = Interlocked.CompareExchange (ref _startup, value3, value2);
-                } while (initialValue != value2);
+                    previousHandler = currentHandler;
+                    var remainingHandler = (PlaybackDeviceEventHandler)Delegate.Remove (previousHandler, value);
+                    currentHandler = Interlocked.CompareExchange (ref _startup, remainingHandler, previousHandler);
+                } while (currentHandler != previousHandler);
             }
         }
 
@@ -80,22 +80,22 @@ namespace Weldelix.AudioFramework.Playback
         /// </summary>
         private event PlaybackDeviceEventHandler InstanceShutdown {
             add {
-                PlaybackDeviceEventHandler initialValue = _shutdown;
-                PlaybackDeviceEventHandler value2;
+                PlaybackDeviceEventHandler currentHandler = _shutdown;
+                PlaybackDeviceEventHandler previousHandler;
                 do {
-                    value2 = initialValue;
-                    var value3 = (PlaybackDeviceEventHandler)Delegate.Combine (value2, value);
-                    initialValue = Interlocked.CompareExchange (ref _shutdown, value3, value2);
-                } while (initialValue != value2);
+                    previousHandler = currentHandler;
+                    var combinedHandler = (PlaybackDeviceEventHandler)Delegate.Combine (previousHandler, value);
+                    currentHandler = Interlocked.CompareExchange (ref _shutdown, combinedHandler, previousHandler);
+                } while (currentHandler != previousHandler);
             }
             remove {
-                PlaybackDeviceEventHandler initialValue = _shutdown;
-                PlaybackDeviceEventHandler value2;
+                PlaybackDeviceEventHandler currentHandler = _shutdown;
+                PlaybackDeviceEventHandler previousHandler;
                 do {
-                    value2 = initialValue;
-                    var value3 = (PlaybackDeviceEventHandler)Delegate.Remove (value2, value);
-                    initialValue = Interlocked.CompareExchange (ref _shutdown, value3, value2);
-                } while (initialValue != value2);
+                    previousHandler = currentHandler;
+                    var remainingHandler = (PlaybackDeviceEventHandler)Delegate.Remove (previousHandler, value);
+                    currentHandler = Interlocked.CompareExchange (ref _shutdown, remainingHandler, previousHandler);
+                } while (currentHandler != previousHandler);
             }
         }
 

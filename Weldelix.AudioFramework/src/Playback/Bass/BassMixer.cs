@@ -180,14 +180,14 @@ namespace Weldelix.AudioFramework.Playback.Bass
         private void PeakMeterListener(object sender, EventArgs e)
         {
             // convert levels to 0% to 100%
-            double lp = ((double)_peakMeter.LevelL / (double)short.MaxValue) * 100.0;
-            double rp = ((double)_peakMeter.LevelR / (double)short.MaxValue) * 100.0;
+            double leftPercent = ((double)_peakMeter.LevelL / short.MaxValue) * 100.0;
+            double rightPercent = ((double)_peakMeter.LevelR / short.MaxValue) * 100.0;
 
             // convert to decibel (for nicer studio look)
-            double dsfL = 20 * Math.Log10(lp / 100);
-            double dsfR = 20 * Math.Log10(rp / 100);
+            double leftDecibels = 20 * Math.Log10(leftPercent / 100);
+            double rightDecibels = 20 * Math.Log10(rightPercent / 100);
 
-            this.OnPlaybackMeterNotify(new PlaybackMeterEventArgs(dsfL, dsfR));
+            this.OnPlaybackMeterNotify(new PlaybackMeterEventArgs(leftDecibels, rightDecibels));
         }
 
         private void RunPlayback(IAudioPlayback playback)
