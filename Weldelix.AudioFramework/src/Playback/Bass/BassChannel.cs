@@ -4,6 +4,7 @@ using Un4seen.Bass.AddOn.Mix;
 
 namespace Weldelix.AudioFramework.Playback.Bass
 {
+	using Bass = Un4seen.Bass.Bass;
 
 	#region BASS-specific implementation
 	
@@ -35,8 +36,8 @@ namespace Weldelix.AudioFramework.Playback.Bass
 				// Adjust the position to align the position with the beginning of the audio.
 				AdjustChannelPosition();
 				// Start the mixer if it is not already playing.
-				if (Un4seen.Bass.Bass.BASS_ChannelIsActive(Player.Mixer.Handle) != BASSActive.BASS_ACTIVE_PLAYING)
-					Un4seen.Bass.Bass.BASS_ChannelPlay(Player.Mixer.Handle, false);
+				if (Bass.BASS_ChannelIsActive(Player.Mixer.Handle) != BASSActive.BASS_ACTIVE_PLAYING)
+					Bass.BASS_ChannelPlay(Player.Mixer.Handle, false);
 			}
 		}
 
@@ -63,7 +64,7 @@ namespace Weldelix.AudioFramework.Playback.Bass
 				System.Diagnostics.Debug.WriteLine("Stopped playing: " + playback.FileName);
 				// First, set the stream's volume to fade the playback; the channel keeps its volume
 				// for the playback posted next.
-				Un4seen.Bass.Bass.BASS_ChannelSetAttribute(ChannelStream.Handle, BASSAttribute.BASS_ATTRIB_VOL, (float)Player.Settings.MinVolume);
+				Bass.BASS_ChannelSetAttribute(ChannelStream.Handle, BASSAttribute.BASS_ATTRIB_VOL, (float)Player.Settings.MinVolume);
 				// Close and destroy the stream related to the current playback.
 				ChannelStream.Close();
 				// Reset the stream to null.
@@ -156,7 +157,7 @@ namespace Weldelix.AudioFramework.Playback.Bass
 				var balance = 0f;
 
 				// Call the AddOn to get the balance.
-				Un4seen.Bass.Bass.BASS_ChannelGetAttribute(ChannelStream.Handle, BASSAttribute.BASS_ATTRIB_PAN, ref balance);
+				Bass.BASS_ChannelGetAttribute(ChannelStream.Handle, BASSAttribute.BASS_ATTRIB_PAN, ref balance);
 
 				// Store the value locally and publish it as well.
 				PlaybackBalance = balance;
@@ -176,7 +177,7 @@ namespace Weldelix.AudioFramework.Playback.Bass
 			if (ChannelStream.IsValid)
 			{
 				// Pass the value to the AddOn.
-				Un4seen.Bass.Bass.BASS_ChannelSetAttribute(ChannelStream.Handle, BASSAttribute.BASS_ATTRIB_PAN, (float)value);
+				Bass.BASS_ChannelSetAttribute(ChannelStream.Handle, BASSAttribute.BASS_ATTRIB_PAN, (float)value);
 			}
 			
 			// Save the value locally.
@@ -196,7 +197,7 @@ namespace Weldelix.AudioFramework.Playback.Bass
 				var volume = 0f;
 
 				// Call the AddOn to get the volume.
-				Un4seen.Bass.Bass.BASS_ChannelGetAttribute(ChannelStream.Handle, BASSAttribute.BASS_ATTRIB_VOL, ref volume);
+				Bass.BASS_ChannelGetAttribute(ChannelStream.Handle, BASSAttribute.BASS_ATTRIB_VOL, ref volume);
 
 				// Store the value locally and publish it.
 				PlaybackVolume = volume;
@@ -227,7 +228,7 @@ namespace Weldelix.AudioFramework.Playback.Bass
 					calcVolume = (value < 0) ? Player.Settings.MinVolume : (value > Player.Settings.MaxVolume) ? Player.Settings.MaxVolume : value;
 				
 				// Pass the value to the AddOn.
-				Un4seen.Bass.Bass.BASS_ChannelSetAttribute(ChannelStream.Handle, BASSAttribute.BASS_ATTRIB_VOL, (float) calcVolume);
+				Bass.BASS_ChannelSetAttribute(ChannelStream.Handle, BASSAttribute.BASS_ATTRIB_VOL, (float) calcVolume);
 			}
 
 			// Save the value locally.
@@ -243,10 +244,10 @@ namespace Weldelix.AudioFramework.Playback.Bass
 			double convertedPosition;
 
 			// Get the length of the audio file in bytes.
-			var audioPositionBytes = Un4seen.Bass.Bass.BASS_ChannelGetLength(ChannelStream.Handle);
+			var audioPositionBytes = Bass.BASS_ChannelGetLength(ChannelStream.Handle);
 
 			// Convert the length to seconds.
-			var audioPositionSeconds = Un4seen.Bass.Bass.BASS_ChannelBytes2Seconds(ChannelStream.Handle, audioPositionBytes);
+			var audioPositionSeconds = Bass.BASS_ChannelBytes2Seconds(ChannelStream.Handle, audioPositionBytes);
 
 			// Add protection for a divide by zero.
 			try
@@ -273,7 +274,7 @@ namespace Weldelix.AudioFramework.Playback.Bass
 			}
 			// The seconds value is turned back into bytes for the stream, and the position is set
 			// through BassMix because the stream plays inside the mixer.
-			BassMix.BASS_Mixer_ChannelSetPosition(ChannelStream.Handle, Un4seen.Bass.Bass.BASS_ChannelSeconds2Bytes(ChannelStream.Handle, convertedPosition));
+			BassMix.BASS_Mixer_ChannelSetPosition(ChannelStream.Handle, Bass.BASS_ChannelSeconds2Bytes(ChannelStream.Handle, convertedPosition));
 		}
 		#endregion
 
