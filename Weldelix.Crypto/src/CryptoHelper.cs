@@ -112,13 +112,13 @@ namespace Weldelix.Crypto
             {
                 var des = new DESCryptoServiceProvider();
                 var cryptStreamDecrypt = new CryptoStream(src, des.CreateDecryptor(Bytes, Bytes), CryptoStreamMode.Read);
-                var b = new byte[4096];
-                var x = cryptStreamDecrypt.Read(b, 0, b.Length);
+                var bytes = new byte[4096];
+                var read = cryptStreamDecrypt.Read(bytes, 0, bytes.Length);
 
-                while (x > 0)
+                while (read > 0)
                 {
-                    dest.Write(b, 0, x);
-                    x = cryptStreamDecrypt.Read(b, 0, b.Length);
+                    dest.Write(bytes, 0, read);
+                    read = cryptStreamDecrypt.Read(bytes, 0, bytes.Length);
                 }
                 cryptStreamDecrypt.Close();
                 dest.Flush();
