@@ -109,18 +109,18 @@ namespace Reader.Browser
 
         public bool BookMaybeDownloading(string zipFilename, string sampleZipFilename)
         {
-            var _bookExists = File.Exists(Path.Combine(FileSystem.LibraryFolder, zipFilename));
-            var _sampleExists = File.Exists(Path.Combine(FileSystem.LibraryFolder, sampleZipFilename));
+            var bookExists = File.Exists(Path.Combine(FileSystem.LibraryFolder, zipFilename));
+            var sampleExists = File.Exists(Path.Combine(FileSystem.LibraryFolder, sampleZipFilename));
 
-            return _bookExists || _sampleExists;
+            return bookExists || sampleExists;
         }
 
         public void AbortDownload(string id)
         {
-            var id2 = -1;
-            Int32.TryParse(id, out id2);
+            var downloadId = -1;
+            Int32.TryParse(id, out downloadId);
 
-            DownloadManager.Abort(id2);
+            DownloadManager.Abort(downloadId);
         }
 
         public void SendFeedback()
@@ -174,8 +174,7 @@ namespace Reader.Browser
 
         public string GetSpineFile(string itemref, string href)
         {
-            var contents = _loader.Get(href);
-            return contents;
+            return _loader.Get(href);
         }
 
         public string GetResourceFile(string href)
@@ -183,9 +182,7 @@ namespace Reader.Browser
             var extension = Path.GetExtension(href);
             var stream = AssemblyFileStream.Get(href, extension);
 
-            var encodedText = AssemblyFileStream.ToString(stream);
-
-            return encodedText;
+            return AssemblyFileStream.ToString(stream);
         }
         // ########################################################################################
         // playback controls, page navigation
