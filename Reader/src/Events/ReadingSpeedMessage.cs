@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 using Weldelix.EventAggregator;
 
 namespace Reader.Events
