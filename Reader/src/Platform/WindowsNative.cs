@@ -81,7 +81,7 @@ namespace Reader.Platform
         static void ResizeTimeEvent(object sender, EventArgs args)
         {
             // resize children like Browser pop-ups
-            var handle = WindowsNative.FindWindow("CefBrowserWindow", "");
+            var handle = FindWindow("CefBrowserWindow", "");
 
             if (handle.Equals(IntPtr.Zero))
                 return;
@@ -92,8 +92,8 @@ namespace Reader.Platform
             var y = window.Location.Y + (window.Size.Height - 600) / 2;
 
             // http://msdn.microsoft.com/en-us/library/windows/desktop/ms633545(v=vs.85).aspx
-            WindowsNative.SetWindowPos(handle, IntPtr.Zero,
-                x, y, 600, 600, 0X2|0X4|0X0040);
+            SetWindowPos(handle, IntPtr.Zero,
+                x, y, 600, 600, SWP_NOMOVE | SWP_NOZORDER | SWP_SHOWWINDOW);
         }
     }
 }
