@@ -20,14 +20,14 @@ namespace Reader.Models
         {
             try
             {
-                var e = from x in element.Descendants("effect")
+                var effects = from x in element.Descendants("effect")
             let m = new {x, type = x.Element("type")}
-            where m.type != null && m.x != null && m.type != null && m.type.Value == automationType
+            where m.type != null && m.x != null && m.type.Value == automationType
             select m.x;
-                var ee = e.FirstOrDefault();
-                if (ee == null)
+                var effect = effects.FirstOrDefault();
+                if (effect == null)
                     return null;
-                var au = new Automation
+                var automation = new Automation
                 {
                     AutomationType = automationType,
                     Points = new List<PointF>()
@@ -35,21 +35,21 @@ namespace Reader.Models
 
                 var enabled = false;
                 // A missing or unparsable "enabled" element leaves Enabled false.
-                bool.TryParse(ee.Element("enabled") != null ? ee.Element("enabled").Value : "false", out enabled);
-                au.Enabled = enabled;
-                var env = ee.Element("envelope");
-                if (env != null)
+                bool.TryParse(effect.Element("enabled") != null ? effect.Element("enabled").Value : "false", out enabled);
+                automation.Enabled = enabled;
+                var envelope = effect.Element("envelope");
+                if (envelope != null)
                 {
                     // A point without x or y, or with a value float.Parse rejects, throws, and the
                     // whole method returns null. Without an envelope, Points stays an empty list.
-                    au.Points = env.Descendants("point").Select(
-                        envelope => new PointF
+                    automation.Points = envelope.Descendants("point").Select(
+                        point => new PointF
                         {
-                            X = float.Parse(envelope.Element("x").Value),
-                            Y = float.Parse(envelope.Element("y").Value)
+                            X = float.Parse(point.Element("x").Value),
+                            Y = float.Parse(point.Element("y").Value)
                         }).ToList();
                 }
-                return au;
+                return automation;
             }
             catch (Exception)
             {
