@@ -240,15 +240,8 @@ namespace Reader.Helpers
                 writeStream.Write(buffer, 0, size);
                 writeStream.Flush();
 
-                try
-                {
-                    size = readStream.Read(buffer, 0, buffer.Length);
-                }
-                catch (Exception)
-                {
-                    // A read failure fails the download, so the file is neither moved nor ticketed.
-                    throw;
-                }
+                // A read failure fails the download, so the file is neither moved nor ticketed.
+                size = readStream.Read(buffer, 0, buffer.Length);
 
                 if (CancelRequested)
                     return;
